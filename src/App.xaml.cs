@@ -47,6 +47,11 @@ namespace ActivePlayer
             }
         }
 
+        public static string Localize(string key, string format = null)
+        {
+            return Unity.App.Localize(key, format);
+        }
+
         private void Application_Launching(object sender, LaunchingEventArgs e)
         {
             // Launch and activation both refresh the song view model, so the song list is rebuilt

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using ActivePlayer.Models;
 using Aero;
-using Aero.Unity;
+using static Aero.Unity;
 using Microsoft.Xna.Framework.Media;
 using System;
 using System.Windows.Input;

@@ -8,9 +8,8 @@ using System.Resources;
 using System.Runtime.Serialization;
 using ActivePlayer.Languages;
 using ActivePlayer.Models;
-using ActivePlayer.Services;
 using Aero;
-using Aero.Unity;
+using static Aero.Unity;
 using Application = System.Windows.Application;
 using System.Threading.Tasks;
 

@@ -1,7 +1,7 @@
 using ActivePlayer.Converters;
 using ActivePlayer.Models;
 using Aero;
-using Aero.Unity;
+using static Aero.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -19,6 +19,7 @@ namespace ActivePlayer.Views
         public SongView()
         {
             this.InitializeComponent();
+            this.DataContext = Aero.Store.Get<SongViewModel>();
             this.PlayPositionProgressBar.ManipulationStarted += delegate(object sender, ManipulationStartedEventArgs args)
             {
                 this.ScrollIntoActiveSong();
@@ -66,6 +67,7 @@ namespace ActivePlayer.Views
             this.FilterButton.Click += delegate(object sender, RoutedEventArgs args)
             {
                 this.FilterButton.Visibility = Visibility.Collapsed;
+                Aero.ContextSugar.GetMediator(Aero.Store.Get<SongViewModel>(), (ICommand)Aero.Context.Get("Search"), this).Execute(this.FilterTextBox.Text);
             };
 
             this.FilterTextBox.TextChanged += delegate(object sender, TextChangedEventArgs args)
