@@ -134,6 +134,7 @@ namespace ActivePlayer.ViewModels
             if (UseOnceRepeat)
             {
                 MediaPlayer.Stop();
+                RaisePropertyChanged(() => ActiveSong);
                 return ActiveSong;
             }
 

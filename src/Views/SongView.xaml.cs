@@ -138,7 +138,7 @@ namespace ActivePlayer.Views
             var start = Aero.Sugar.Of<Button>(sender).Content.ToString();
             // Button content must already be upper case, because only the song name is upper-cased
             // before the prefix test.
-            var models = from SongModel i in this.SongListBox.Items where i.Name.ToUpper().StartsWith(start) select i;
+            var models = from SongModel i in this.SongListBox.Items where Converters.Decoder.ToSafeString(i.Name).ToUpper().StartsWith(start) select i;
             var items = models.ToList();
             // Jump to the middle match rather than the first, so nearby songs with the same letter
             // show around it. For example, 7 matches scroll to index 3. No match means no scroll.
