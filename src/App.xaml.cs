@@ -36,7 +36,7 @@ namespace ActivePlayer
 
             // Disabling idle detection keeps the app running while the screen is locked, so
             // playback is not suspended.
-            PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Disabled;
+            PhoneApplicationService.Current.ApplicationIdleDetectionMode = IdleDetectionMode.Disabled;
 
             // XNA MediaPlayer calls need the framework dispatcher pumped at least once before use.
             FrameworkDispatcher.Update();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
+using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 
 namespace ActivePlayer.Aides
@@ -25,21 +26,27 @@ namespace ActivePlayer.Aides
 
         public static void Navigate(Uri uri, Mode mode = Mode.EnableBack)
         {
-            // If the frame refuses the navigation, the back stack is left untouched.
-            if (!Frame.Navigate(uri))
-                return;
-
-            switch (mode)
+            // The page being left joins the back stack only when the navigation completes, so the
+            // mode is applied on Navigated; if the frame refuses, the back stack is left untouched.
+            NavigatedEventHandler navigated = null;
+            Frame.Navigated += navigated = (sender, args) =>
             {
-                case Mode.DisableBack:
-                    // DisableBack removes the page just left, so Back skips it.
-                    Frame.RemoveBackEntry();
-                    return;
+                Frame.Navigated -= navigated;
+                switch (mode)
+                {
+                    case Mode.DisableBack:
+                        // DisableBack removes the page just left, so Back skips it.
+                        Frame.RemoveBackEntry();
+                        return;
 
-                case Mode.CleanBackStack:
-                    CleanBackStack();
-                    return;
-            }
+                    case Mode.CleanBackStack:
+                        CleanBackStack();
+                        return;
+                }
+            };
+
+            if (!Frame.Navigate(uri))
+                Frame.Navigated -= navigated;
         }
 
         public static void Navigate(string relativeOrAbsoluteUri, Mode mode = Mode.EnableBack)
@@ -62,8 +69,8 @@ namespace ActivePlayer.Aides
         }
 
         /// <summary>
-        /// Builds the path from the type name with the assembly name removed and dots turned into
-        /// slashes; for example, App.Views.Main in assembly App gives "/Views/Main.xaml", or
+        /// Builds the path from the type name with the leading assembly name removed and dots turned
+        /// into slashes; for example, App.Views.Main in assembly App gives "/Views/Main.xaml", or
         /// "/App;component/Views/Main.xaml" in full form.
         /// </summary>
         public static string GetViewPath<TView>(bool isFull = false)
@@ -71,7 +78,7 @@ namespace ActivePlayer.Aides
             var type = typeof(TView);
 
             string app = type.Assembly.GetName().Name;
-            string view = type.FullName.Replace(app, string.Empty).Replace(".", "/");
+            string view = type.FullName.Substring(type.FullName.StartsWith(app) ? app.Length : 0).Replace(".", "/");
 
             return isFull == false
                 ? string.Format("{0}.xaml", view)

@@ -119,10 +119,10 @@ namespace ActivePlayer.ViewModels
 
         bool CanMoveBy(int step)
         {
-            // Any repeat or shuffle mode always allows moving; otherwise the target index must
-            // stay within 0..Count-1.
+            // Single repeat always allows moving, repeat and shuffle in a non-empty set; otherwise
+            // the target index must stay within 0..Count-1.
             return UseOnceRepeat ||
-                   (UseRepeat || UseShuffle ||
+                   ((UseRepeat || UseShuffle) && ActiveSongSet.Any() ||
                     (ActiveSongSet.IndexOf(ActiveSong) + step < ActiveSongSet.Count &&
                      (ActiveSongSet.IndexOf(ActiveSong) + step >= 0)));
         }

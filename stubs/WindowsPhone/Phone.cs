@@ -27,7 +27,7 @@ namespace Microsoft.Phone.Controls
     {
         readonly List<JournalEntry> backStack = new List<JournalEntry>();
 
-        public event EventHandler<NavigationEventArgs> Navigated;
+        public event NavigatedEventHandler Navigated;
         public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
 
         /// <summary>The pages to go back to, the last one left first.</summary>
@@ -102,7 +102,7 @@ namespace Microsoft.Phone.Shell
         }
 
         public static PhoneApplicationService Current { get; private set; }
-        public IdleDetectionMode UserIdleDetectionMode { get; set; }
+        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
 
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;

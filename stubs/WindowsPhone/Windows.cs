@@ -384,6 +384,8 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs { }
 
+    public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
+
     public class NavigationFailedEventArgs : EventArgs { }
 
     public class JournalEntry

@@ -143,6 +143,9 @@ namespace ActivePlayer.Tests
             Assert.False(CanRun("NextTrack"));
             Ui(() => Songs.UseShuffle = true);
             Assert.True(CanRun("NextTrack"));
+            Ui(() => Songs.ActiveSongSet = new SongSet());
+            Assert.False(CanRun("NextTrack"));
+            Ui(() => Songs.ActiveSongSet = Songs.LibrarySongSet);
             Ui(() => Songs.UseShuffle = false);
             Run("PreviousTrack");
             Assert.Equal("Bravo", Songs.ActiveSong.Name);
