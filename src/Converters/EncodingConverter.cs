@@ -26,11 +26,8 @@ namespace ActivePlayer.Converters
                 return DecodedData[value];
             }
 
-            var enc1251 = CustomEncoding.Windows1251;
-            var enc1252 = CustomEncoding.Windows1252;
-
-            var bytes = enc1252.GetBytes(value);
-            var result = enc1251.GetString(bytes, 0, bytes.Length);
+            var bytes = CustomEncoding.Windows1252.GetBytes(value);
+            var result = CustomEncoding.Windows1251.GetString(bytes, 0, bytes.Length);
 
             var count = 0;
             var newCount = 0;

@@ -122,9 +122,9 @@ namespace ActivePlayer.ViewModels
 			// Both texts are cut to at most 255 characters before they reach the message box.
 			var safeTitle = title.Length > 255 ? title.Substring(0, 255) : title;
 			var safeMessage = message.Length > 255 ? message.Substring(0, 255) : message;
-			var controls = new[] { App.Localize("Skip"), App.Localize("Buy", "{0} ☕☕") };
+			var buttons = new[] { App.Localize("Skip"), App.Localize("Buy", "{0} ☕☕") };
 
-			Guide.BeginShowMessageBox(safeTitle, safeMessage, controls, 0, MessageBoxIcon.None, 
+			Guide.BeginShowMessageBox(safeTitle, safeMessage, buttons, 0, MessageBoxIcon.None, 
 				result =>
 				{
 					var index = Guide.EndShowMessageBox(result);

@@ -100,16 +100,16 @@ namespace ActivePlayer.ViewModels
 			((AResourceWrap<string, CultureInfo, ResourceManager>)LocalizationSource.Wrap).ActiveManager = manager as System.Resources.ResourceManager;
 			LanguageName = language.Name;
 
-			var songStore = Store.Get<SongViewModel>();
+			var songViewModel = Store.Get<SongViewModel>();
 
 			// Before the song sets load there is nothing to rename; afterwards indexes 0, 1 and 2
 			// are taken as library, top and recent.
-			if (songStore.SongSets == null)
+			if (songViewModel.SongSets == null)
 				return;
 
-			songStore.SongSets[0].Name = App.Localize("Library");
-			songStore.SongSets[1].Name = App.Localize("Top");
-			songStore.SongSets[2].Name = App.Localize("Recent");
+			songViewModel.SongSets[0].Name = App.Localize("Library");
+			songViewModel.SongSets[1].Name = App.Localize("Top");
+			songViewModel.SongSets[2].Name = App.Localize("Recent");
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace ActivePlayer.Views
                 this.ScrollIntoActiveSong();
             };
 
-            this.Loaded += delegate(object sender1, RoutedEventArgs args1)
+            this.Loaded += delegate(object sender, RoutedEventArgs args)
             {
                 this.RootStoryboard.Begin();
                 var activeSong = Aero.Store.Get<SongViewModel>().ActiveSong;
@@ -85,21 +85,20 @@ namespace ActivePlayer.Views
                     return;
                 }
 
-                var song = Aero.Store.Get<SongViewModel>();
+                var songViewModel = Aero.Store.Get<SongViewModel>();
                 // Back from the library set leaves the page and first runs the rate command. From
                 // any other set it stays on the page and switches sets.
-                if (song.CurrentSongSet == song.LibrarySongSet)
+                if (songViewModel.CurrentSongSet == songViewModel.LibrarySongSet)
                 {
-                    var market = Aero.Store.Get<MarketViewModel>();
-                    Aero.ContextSugar.GetMediator(market, Aero.Context.Rate, this).Execute(null);
+                    var marketViewModel = Aero.Store.Get<MarketViewModel>();
+                    Aero.ContextSugar.GetMediator(marketViewModel, Aero.Context.Rate, this).Execute(null);
                 }
                 else
                 {
                     // Toggle between the library and active sets. If the active set is the one
                     // showing, go to the library, otherwise go to the active set.
-                    song.CurrentSongSet = (song.ActiveSongSet == song.CurrentSongSet) ? song.LibrarySongSet : song.ActiveSongSet;
+                    songViewModel.CurrentSongSet = (songViewModel.ActiveSongSet == songViewModel.CurrentSongSet) ? songViewModel.LibrarySongSet : songViewModel.ActiveSongSet;
                     args.Cancel = true;
-                    return;
                 }
             };
         }
@@ -124,13 +123,11 @@ namespace ActivePlayer.Views
                 return;
             }
 
-            var song = Aero.Store.Get<SongViewModel>();
-            var activeSong = song.ActiveSong;
+            var activeSong = Aero.Store.Get<SongViewModel>().ActiveSong;
             if (activeSong != null)
             {
                 this.SongListBox.ScrollIntoView(activeSong);
-                return;
-            } 
+            }
         }
 
         private void SelectLetter(object sender, RoutedEventArgs e)
